@@ -1,4 +1,5 @@
 using UnityEngine;
+using BELVILIX.Geometry.Model;
 
 namespace BELVILIX.Geometry {
 		/// <summary>
