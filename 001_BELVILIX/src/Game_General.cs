@@ -308,8 +308,8 @@ public class Game_General : ObjectPoolControllerList
                 patternID = UnityEngine.Random.Range(1, ItemColorController.MAX_PATTERN_COUNT+1);
             } while (patternID == changeItem.script_ItemColorController.CurrentPatternID);
 
-            changeItem.script_ItemColorController.ShowPatternImmediately(patternID);
             changeItem.script_ItemColorController.ChangePattern(patternID, changeItem.selfFigureType);
+            changeItem.script_ItemColorController.ShowPatternImmediately(patternID);
         }
         else
         {
@@ -442,7 +442,7 @@ public class Game_General : ObjectPoolControllerList
         }
         for (int i = 0; i < count; i++)
         {
-            Vector2 impulse = GetImpulse(list_Items[i].Item.transform.position, touchWorldPos, 0.05f, list_Items[i].TouchDist);
+            Vector2 impulse = GetImpulse(touchWorldPos, list_Items[i].Item.transform.position, 0.05f, list_Items[i].TouchDist);
             // Items that are overlapping and touched at the center are not dragged, so overlapping
             // pieces are not forced further together.
             if (list_Items[i].TouchDist != 0 || list_Items[i].Item.List_PentrationObjects.Count == 0)
@@ -524,7 +524,7 @@ public class Game_General : ObjectPoolControllerList
             }
             else
             {
-                Vector2 impulse = GetImpulse(list_Items[i].Item.transform.position, touchWorldPos, 0.05f, list_Items[i].TouchDist);
+                Vector2 impulse = GetImpulse(touchWorldPos, list_Items[i].Item.transform.position, 0.05f, list_Items[i].TouchDist);
                 list_Items[i].Item.AddImpulse(impulse);
             }
         }
