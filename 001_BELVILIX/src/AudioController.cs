@@ -504,7 +504,7 @@ public class AudioController : MonoBehaviour
 			if (p.selfAudioType != PlaySoundClass.AUDIO_TYPE.sound)
 				continue;
 
-			if (p.selfSoundType == type || p.selfSoundType == SOUND_TYPE.ALL)
+			if (p.selfSoundType == type || type == SOUND_TYPE.ALL)
 				listAudio.Add(p);
 		}
 
@@ -541,7 +541,7 @@ public class AudioController : MonoBehaviour
 			if (p.selfAudioType != PlaySoundClass.AUDIO_TYPE.music)
 				continue;
 
-			if (p.selfMusicType == type || p.selfMusicType == MUSIC_TYPE.ALL)
+			if (p.selfMusicType == type || type == MUSIC_TYPE.ALL)
 				return true;
 		}
 
@@ -726,7 +726,7 @@ public class AudioController : MonoBehaviour
 	{
 		float totalDelay = 0f;
 
-		// A null argument reaches the loop below, where sound.selfAudioType is read.
+		// A null argument measures the voices: the longest unstacked voice plus every stacked one.
 		if (sound != null && !sound.isAddToStack)
 		{
 			return totalDelay;
@@ -741,7 +741,7 @@ public class AudioController : MonoBehaviour
 				continue;
 
 			//Khac loai audio.
-            if (p.selfAudioType != sound.selfAudioType)
+            if (p.selfAudioType != (sound != null ? sound.selfAudioType : PlaySoundClass.AUDIO_TYPE.voice))
 				continue;
 
 			if (p.isAddToStack)
