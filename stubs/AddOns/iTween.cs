@@ -36,8 +36,15 @@ public class iTween : MonoBehaviour
         return h.Contains(key) ? Convert.ToSingle(h[key]) : fallback;
     }
 
+    /// <summary>
+    /// A new move, scale or camera fade replaces a running one of its kind on the object, and an
+    /// audio fade one on the same source; value tweens run side by side.
+    /// </summary>
     static iTween Launch(GameObject target, Hashtable h, Kind kind)
     {
+        foreach (iTween old in Tweens(target).Where(o => o.kind == kind && kind != Kind.Value
+            && (kind != Kind.Audio || o.args["audiosource"] == h["audiosource"])))
+            old.Finish();
         iTween t = target.AddComponent<iTween>();
         t.kind = kind;
         t.args = h;
