@@ -71,7 +71,7 @@ namespace UnityEngine
         /// </summary>
         static bool Serialized(FieldInfo f, Type declaring)
         {
-            if (f.IsStatic || f.IsNotSerialized || f.IsInitOnly && !IsEngineType(declaring)) return false;
+            if (f.IsStatic || f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly && !IsEngineType(declaring)) return false;
             if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
             if (IsEngineType(declaring)) return true;
             return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
