@@ -103,7 +103,7 @@ public class CoreRulesTests
         foreach (long y in new long[] { 3, long.MaxValue, -5, long.MinValue + 1 })
         {
             IntersectNode n = new IntersectNode();
-            Set(n, "Pt", new IntPoint(0, y));
+            Set(n, "Pt", new IntPoint { Y = y });
             nodes.Add(n);
         }
         nodes.Sort(new MyIntersectNodeSort());

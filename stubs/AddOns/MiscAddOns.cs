@@ -51,22 +51,15 @@ namespace ClipperLib
 {
     public struct IntPoint
     {
-        public long X;
         public long Y;
-
-        public IntPoint(long x, long y) { X = x; Y = y; }
     }
 
     public class TEdge
     {
-        public IntPoint Bot;
-        public IntPoint Top;
     }
 
     public class PolyNode
     {
         protected internal List<PolyNode> m_Childs = new List<PolyNode>();
-
-        public int ChildCount { get { return m_Childs.Count; } }
     }
 }

@@ -13,8 +13,6 @@ namespace SmoothMoves
     public class UserTriggerEvent
     {
         public string tag;
-        public string animationName;
-        public int frame;
     }
 
     [Serializable]
@@ -103,13 +101,11 @@ namespace SmoothMoves
     public class TriggerFrame
     {
         public int clipIndex;
-        public int frame;
         public List<TriggerFrameBone> triggerFrameBones = new List<TriggerFrameBone>();
     }
 
     public class AnimationStateSM
     {
-        public string name;
         public int frame;
         public int totalFrames;
         public float speed = 1f;
@@ -140,7 +136,7 @@ namespace SmoothMoves
             get
             {
                 if (states == null)
-                    states = mAnimationClips.ToDictionary(c => c.animationName, c => new AnimationStateSM { name = c.animationName, totalFrames = c.totalFrames });
+                    states = mAnimationClips.ToDictionary(c => c.animationName, c => new AnimationStateSM { totalFrames = c.totalFrames });
                 return states;
             }
         }
@@ -259,7 +255,7 @@ namespace SmoothMoves
                     bool passed = s.speed >= 0 ? (f > before && f <= s.frame) || (before == 0 && f == 0 && frame >= 0) : f < before && f >= s.frame;
                     if (ended && f == clip.totalFrames) passed = true;
                     if (!passed) continue;
-                    UserTriggerEvent e = new UserTriggerEvent { tag = clip.userTriggerTags[i], animationName = clip.animationName, frame = f };
+                    UserTriggerEvent e = new UserTriggerEvent { tag = clip.userTriggerTags[i] };
                     foreach (UserTriggerDelegate d in userTriggers.ToList()) d(e);
                 }
                 if (ended) s.playing = false;

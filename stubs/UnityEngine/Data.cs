@@ -39,7 +39,7 @@ namespace UnityEngine
         public float volume = 1f;
         public bool playOnAwake = true;
         public bool loop;
-        public bool isPlaying { get; private set; }
+        bool isPlaying;
 
         public void Play()
         {
@@ -62,14 +62,12 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes { get; private set; }
-        public string text { get { return Encoding.UTF8.GetString(bytes); } }
-
         public TextAsset(byte[] bytes) { this.bytes = bytes; }
     }
 
     /// <summary>
-    /// Loads from Assets/Resources beside the program: a .wav file gives an AudioClip, a .bytes or
-    /// .txt file a TextAsset. The same path gives the same object until it is destroyed.
+    /// Loads from Assets/Resources beside the program: a .wav file gives an AudioClip, a .bytes
+    /// file a TextAsset. The same path gives the same object until it is destroyed.
     /// </summary>
     public static class Resources
     {
@@ -86,7 +84,6 @@ namespace UnityEngine
             Object loaded = null;
             if (File.Exists(file + ".wav")) loaded = AudioClip.FromWav(Path.GetFileName(path), File.ReadAllBytes(file + ".wav"));
             else if (File.Exists(file + ".bytes")) loaded = new TextAsset(File.ReadAllBytes(file + ".bytes")) { name = Path.GetFileName(path) };
-            else if (File.Exists(file + ".txt")) loaded = new TextAsset(File.ReadAllBytes(file + ".txt")) { name = Path.GetFileName(path) };
             if (loaded != null) cache[path] = loaded;
             return loaded;
         }

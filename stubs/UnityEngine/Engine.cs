@@ -17,7 +17,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; private set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime = 0.02f;
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float real)
         {
@@ -25,12 +24,11 @@ namespace UnityEngine
             deltaTime = real * timeScale;
             realtimeSinceStartup += real;
             time += deltaTime;
-            frameCount++;
         }
 
         internal static void Reset()
         {
-            timeScale = 1f; time = 0; deltaTime = 0; unscaledDeltaTime = 0; realtimeSinceStartup = 0; fixedTime = 0; frameCount = 0;
+            timeScale = 1f; time = 0; deltaTime = 0; unscaledDeltaTime = 0; realtimeSinceStartup = 0; fixedTime = 0;
         }
     }
 
@@ -60,7 +58,6 @@ namespace UnityEngine
         /// </summary>
         public static string streamingAssetsPath = Path.Combine(AppContext.BaseDirectory, "Assets", "StreamingAssets");
         public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "unity-persistent");
-        public static string dataPath = Path.Combine(AppContext.BaseDirectory, "Assets");
 
         internal static void Log(string message, LogType type)
         {
@@ -139,8 +136,6 @@ namespace UnityEngine
                 return new[] { new Touch { fingerId = 0, position = pointer, phase = phase } };
             }
         }
-
-        public static int touchCount { get { return touches.Length; } }
 
         public static void PointerDown(Vector2 pos) { lastPointer = pos; pointer = pos; held = true; pressed = true; }
         public static void PointerMove(Vector2 pos) { pointer = pos; }

@@ -89,7 +89,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
         public Rigidbody2D rigidbody { get; internal set; }
         public Vector2 relativeVelocity { get; internal set; }
 
@@ -97,14 +96,12 @@ namespace UnityEngine
         /// The other body's object, or the other collider's when it has no body.
         /// </summary>
         public GameObject gameObject { get { return rigidbody != null ? rigidbody.gameObject : collider.gameObject; } }
-        public Transform transform { get { return gameObject.transform; } }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector2 point { get; internal set; }
 
         /// <summary>
         /// The transform of the attached body, else of the collider.
@@ -265,8 +262,8 @@ namespace UnityEngine
                     Vector2 relative = (ra == null ? Vector2.zero : ra.velocity) - (rb == null ? Vector2.zero : rb.velocity);
                     Resolve(a, b, ra, rb, shapes[a], shapes[b]);
                     if (touching.Contains(key)) continue;
-                    Collision2D forA = new Collision2D { collider = b, otherCollider = a, rigidbody = rb, relativeVelocity = relative };
-                    Collision2D forB = new Collision2D { collider = a, otherCollider = b, rigidbody = ra, relativeVelocity = -relative };
+                    Collision2D forA = new Collision2D { collider = b, rigidbody = rb, relativeVelocity = relative };
+                    Collision2D forB = new Collision2D { collider = a, rigidbody = ra, relativeVelocity = -relative };
                     messages.Add(() => { SendBoth(a, "OnCollisionEnter2D", forA); SendBoth(b, "OnCollisionEnter2D", forB); });
                 }
 
@@ -337,7 +334,7 @@ namespace UnityEngine
             {
                 Vector2[] pts = c.WorldPoints();
                 if (pts.Length == 0) continue;
-                if (Geometry2D.Contains(pts, origin)) { hits.Add(new RaycastHit2D { collider = c, distance = 0, point = origin }); continue; }
+                if (Geometry2D.Contains(pts, origin)) { hits.Add(new RaycastHit2D { collider = c, distance = 0 }); continue; }
                 if (d == Vector2.zero) continue;
                 float best = float.MaxValue;
                 for (int i = 0; i < pts.Length; i++)
@@ -345,7 +342,7 @@ namespace UnityEngine
                     float t = Geometry2D.RaySegment(origin, d, pts[i], pts[(i + 1) % pts.Length]);
                     if (t >= 0 && t < best) best = t;
                 }
-                if (best < float.MaxValue) hits.Add(new RaycastHit2D { collider = c, distance = best, point = origin + d * best });
+                if (best < float.MaxValue) hits.Add(new RaycastHit2D { collider = c, distance = best });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
@@ -362,8 +359,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -398,7 +393,7 @@ namespace UnityEngine
                 if (hit && tMin < best)
                 {
                     best = tMin;
-                    hitInfo = new RaycastHit { transform = box.transform, distance = tMin, point = ray.origin + ray.direction * tMin };
+                    hitInfo = new RaycastHit { transform = box.transform };
                 }
             }
             return best < float.MaxValue;

@@ -18,7 +18,7 @@ namespace UnityEngine.Video
         public VideoAspectRatio aspectRatio { get; set; }
         public string url { get; set; }
         public ushort controlledAudioTrackCount { get; set; }
-        public bool isPlaying { get; private set; }
+        bool isPlaying;
         float endTime;
         AudioSource audioTarget;
 

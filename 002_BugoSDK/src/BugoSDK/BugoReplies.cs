@@ -23,7 +23,6 @@ namespace BugoSDK
     [Serializable]
     public class BugoEvent<T>
     {
-        public int code = -1;
         public T data;
 
         public static BugoEvent<T> CreateFromJson(string jsonStr)
@@ -33,14 +32,13 @@ namespace BugoSDK
     }
 
     /// <summary>
-    /// A native reply with a result code and a payload. A missing code keeps -1, which counts as
+    /// A native reply about a T, by its result code. A missing code keeps -1, which counts as
     /// failed; only 0 is a success.
     /// </summary>
     [Serializable]
     public class BugoObject<T>
     {
         public int code = -1;
-        public T data;
 
         public static BugoObject<T> CreateFromJson(string jsonStr)
         {
