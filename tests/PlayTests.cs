@@ -281,6 +281,17 @@ public class PlayTests
         from = Player.Printed.Count;
         Run.Lines("key RightArrow 0.6", "wait 0.5");
         Assert.True(Run.CountPrinted("vibrate", from) >= 1);
+
+        // A laughing face bounces back from a hit by a quarter of the relative velocity.
+        GoTo(GT.face_shake);
+        Run.Lines("tap shape 0");
+        ItemPhysics shape = Items[0].Item;
+        Assert.True(shape.script_FaceController.IsLaught);
+        Vector2 before = shape.selfRig2D.velocity;
+        Collision2D hit = new Collision2D().With(GameObject.Find("WallLeft").GetComponent<Collider2D>());
+        typeof(Collision2D).GetProperty("relativeVelocity").SetValue(hit, new Vector2(100, 0));
+        shape.gameObject.SendMessage("OnCollisionEnter2D", hit);
+        Assert.Equal(before.x - 25 / shape.selfRig2D.mass, shape.selfRig2D.velocity.x, 2);
     }
 
     // ---------------------------------------------------------------- rules
