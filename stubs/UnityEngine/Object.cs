@@ -320,7 +320,7 @@ namespace UnityEngine
                 if (mb.destroyed) continue;
                 MethodInfo m = Player.FindMethod(mb.GetType(), methodName, value == null ? -1 : 1);
                 if (m == null) continue;
-                m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { value });
+                Player.Guard(() => m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { value }));
             }
         }
     }

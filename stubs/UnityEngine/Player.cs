@@ -128,9 +128,19 @@ namespace UnityEngine
             catch (TargetInvocationException e) { LogException(e.InnerException); }
         }
 
-        static void LogException(Exception e)
+        internal static void LogException(Exception e)
         {
+            if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
             Debug.LogError(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+        }
+
+        /// <summary>
+        /// Runs a script callback; an exception is logged and the player goes on, as in Unity.
+        /// </summary>
+        internal static void Guard(Action callback)
+        {
+            try { callback(); }
+            catch (Exception e) { LogException(e); }
         }
 
         internal static List<MonoBehaviour> LiveBehaviours()
@@ -168,7 +178,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in LiveBehaviours())
                 if (!mb.started) { mb.started = true; Send(mb, "Start"); }
             BugoAdapter.Deliver();
-            UnityEngine.EventSystems.EventSystem.Process();
+            Guard(UnityEngine.EventSystems.EventSystem.Process);
             foreach (MonoBehaviour mb in LiveBehaviours())
                 if (mb.started) Send(mb, "Update");
 

@@ -41,7 +41,7 @@ namespace UnityEngine.Video
         {
             if (!isPlaying || Time.realtimeSinceStartup + 1e-5f < endTime) return;
             isPlaying = false;
-            loopPointReached?.Invoke(this);
+            if (loopPointReached != null) Player.Guard(() => loopPointReached(this));
         }
     }
 }
