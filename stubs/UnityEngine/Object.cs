@@ -163,7 +163,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal List<Component> components = new List<Component>();
         [NonSerialized] internal bool keepOnLoad;
-        [NonSerialized] internal int order;
         Transform m_Transform;
         bool m_Active = true;
 

@@ -64,8 +64,6 @@ namespace UnityEngine
                 return b;
             }
         }
-
-        public bool OverlapPoint(Vector2 p) { return Geometry2D.Contains(WorldPoints(), p); }
     }
 
     public class BoxCollider2D : Collider2D

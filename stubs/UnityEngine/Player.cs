@@ -14,7 +14,6 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         static List<GameObject> gameObjects = new List<GameObject>();
-        static int nextOrder;
         static List<MonoBehaviour> pendingAwake = new List<MonoBehaviour>();
         static int loading;
         static List<Object> destroyQueue = new List<Object>();
@@ -61,7 +60,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            go.order = nextOrder++;
             gameObjects.Add(go);
         }
 
