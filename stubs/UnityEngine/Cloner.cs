@@ -13,8 +13,7 @@ namespace UnityEngine
     {
         internal static Object Clone(Object original)
         {
-            GameObject src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null) return CloneAsset(original);
+            GameObject src = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             Player.BeginLoad();
@@ -26,15 +25,6 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb && go.activeInHierarchy) Player.Activate(mb);
             Player.EndLoad();
             return original is GameObject ? copy : (Object)map[original];
-        }
-
-        static Object CloneAsset(Object original)
-        {
-            Object copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            CopyFields(original, copy, map);
-            copy.name = original.name + "(Clone)";
-            return copy;
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
@@ -121,7 +111,7 @@ namespace UnityEngine
                 foreach (object o in list) nl.Add(CopyValue(o, map));
                 return nl;
             }
-            if (v is IDictionary || v is Hashtable) return v;
+            if (v is IDictionary) return v;
             object copy = RuntimeHelpers.GetUninitializedObject(t);
             ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             if (ctor != null) copy = ctor.Invoke(null);
