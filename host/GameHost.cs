@@ -58,6 +58,9 @@ public static class GameHost
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "belvilix-persistent");
         Directory.CreateDirectory(Application.persistentDataPath);
         LayerMask.SetLayerName(BorderLayer, "Border");
+        // The project's execution order: the game's Start sets the time scale back to 1 before the
+        // background picks its colour.
+        Player.ExecutionOrder[typeof(Game_General)] = -100;
         SceneManager.Register(0, "Bugo", BuildBugoScene);
         SceneManager.Register(1, "Game", BuildGameScene);
         SceneManager.LoadNow(0);

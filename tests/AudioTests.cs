@@ -13,7 +13,7 @@ public class AudioTests
     static void StartWithVoiceAndMusicClips()
     {
         string effects = Path.Combine(Resources.root, "Sounds", "Effects");
-        foreach (string target in new[] { "Sounds/Voice/en/none.wav", "Sounds/Music/none.wav", "Sounds/Effects/en/laught.wav" })
+        foreach (string target in new[] { "Sounds/Voice/en/none.wav", "Sounds/Music/none.wav" })
         {
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(Resources.root, target)));
             File.Copy(Path.Combine(effects, "laught.wav"), Path.Combine(Resources.root, target), true);
@@ -99,9 +99,12 @@ public class AudioTests
         Audio.PlaySoundEffect(SOUND_TYPE.STAR, true);
         Audio.PlaySoundEffect(true, SOUND_TYPE.BEAN);
         Run.Lines("wait 0.1");
-        Audio.FadeAudioByType(SOUND_TYPE.ALL, AudioController.FADE_TYPE.fadeOut, 0.5f);
+        float volume = Volume(SOUND_TYPE.LAUGHT);
+        Audio.FadeAudioByType(SOUND_TYPE.ALL, AudioController.FADE_TYPE.fadeOut, 0.5f, 0.5f);
         Assert.DoesNotContain(Audio.ListPlaySound, p => p.selfSoundType == SOUND_TYPE.STAR);
-        Run.Lines("wait 0.25");
+        Run.Lines("wait 0.45");
+        Assert.Equal(volume, Volume(SOUND_TYPE.LAUGHT));
+        Run.Lines("wait 0.3");
         Assert.InRange(Volume(SOUND_TYPE.LAUGHT), 0.3f, 0.5f);
         Run.Lines("wait 0.35");
         Assert.Empty(Audio.ListPlaySound);
@@ -152,12 +155,12 @@ public class AudioTests
         try
         {
             ConfigMain.IsPlaySfx = false;
+            Assert.Equal(0f, Audio.PlaySoundEffect(SOUND_TYPE.BACK));
+            Assert.Equal(0f, Audio.GetSoundLength(SOUND_TYPE.LAUGHT));
             ConfigMain.IsPlayMusic = false;
             ConfigMain.IsPlayVoice = false;
-            Assert.Equal(0f, Audio.PlaySoundEffect(SOUND_TYPE.BACK));
             Assert.Equal(0f, Audio.PlayVoice(VOICE_TYPE.NONE));
             Assert.Equal(0f, Audio.GetVoiceLength(VOICE_TYPE.NONE));
-            Assert.Equal(0f, Audio.GetSoundLength(SOUND_TYPE.LAUGHT));
             int count = Audio.ListPlaySound.Count;
             Audio.PlayMusic(MUSIC_TYPE.NONE);
             Assert.Equal(count, Audio.ListPlaySound.Count);
@@ -168,7 +171,7 @@ public class AudioTests
         }
         Assert.Equal(1f, Audio.GetVoiceLength(VOICE_TYPE.NONE), 3);
         Assert.Equal(1f, Audio.GetSoundLength(SOUND_TYPE.LAUGHT), 3);
-        Assert.Equal(0f, Audio.GetSoundLength(SOUND_TYPE.BACK));
+        Assert.Equal(0.25f, Audio.GetSoundLength(SOUND_TYPE.BACK), 3);
     }
 
     [Fact]

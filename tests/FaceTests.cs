@@ -137,7 +137,7 @@ public class FaceTests
         Assert.Equal(2f, SmoothMoviesController.GetAnimationTime(anim, "Normal"));
         Assert.Equal(24, SmoothMoviesController.GetAnimationFrame(anim, "Laught"));
         Assert.Equal(1f, SmoothMoviesController.PlayAnimation(anim, "Laught", 2, true));
-        Assert.Equal(-2f, anim["Laught"].speed);
+        Assert.Equal(-2f, SmoothMoviesController.GetAnimationSpeed(anim, "Laught"));
         Assert.Equal(24, anim["Laught"].frame);
         Run.Lines("wait 0.5");
         Assert.InRange(anim["Laught"].frame, 10, 14);
@@ -145,8 +145,9 @@ public class FaceTests
         Assert.False(anim.IsPlaying("Laught"));
         Assert.Equal(-1f, SmoothMoviesController.GetAnimationTime(anim, "Missing", 1));
         Assert.Equal(-1f, SmoothMoviesController.PlayAnimation(anim, "Missing"));
+        SmoothMoviesController.SetAnimationSpeed(anim, "Normal", 3);
         SmoothMoviesController.SetAnimationSpeed(anim, "Normal", float.MinValue);
-        Assert.Equal(1f, anim["Normal"].speed);
+        Assert.Equal(3f, SmoothMoviesController.GetAnimationSpeed(anim, "Normal"));
 
         Assert.True(SmoothMoviesController.SetBoneVisible(anim, "Mouth", false));
         Assert.False(SmoothMoviesController.GetBone(anim, "Mouth").active);

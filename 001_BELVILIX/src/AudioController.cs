@@ -214,22 +214,19 @@ public class AudioController : MonoBehaviour
 		}
 	}
 
-	/// <summary>
-	/// The delay argument is not passed on; the fade always starts at once.
-	/// </summary>
 	public void FadeAudioByType(VOICE_TYPE voiceType, FADE_TYPE fadeType = FADE_TYPE.fadeOut, float time = -1f, float delay = 0f)
 	{
-		FadeAudioByType(PlaySoundClass.AUDIO_TYPE.voice, voiceType, SOUND_TYPE.NONE, MUSIC_TYPE.NONE, fadeType, time, 0f);
+		FadeAudioByType(PlaySoundClass.AUDIO_TYPE.voice, voiceType, SOUND_TYPE.NONE, MUSIC_TYPE.NONE, fadeType, time, delay);
 	}
 
 	public void FadeAudioByType(SOUND_TYPE soundType, FADE_TYPE fadeType = FADE_TYPE.fadeOut, float time = -1f, float delay = 0f)
 	{
-		FadeAudioByType(PlaySoundClass.AUDIO_TYPE.sound, VOICE_TYPE.NONE, soundType, MUSIC_TYPE.NONE, fadeType, time, 0f);
+		FadeAudioByType(PlaySoundClass.AUDIO_TYPE.sound, VOICE_TYPE.NONE, soundType, MUSIC_TYPE.NONE, fadeType, time, delay);
 	}
 
 	public void FadeAudioByType(MUSIC_TYPE musicType, FADE_TYPE fadeType = FADE_TYPE.fadeOut, float time = -1f, float delay = 0f)
 	{
-		FadeAudioByType(PlaySoundClass.AUDIO_TYPE.music, VOICE_TYPE.NONE, SOUND_TYPE.NONE, musicType, fadeType, time, 0f);
+		FadeAudioByType(PlaySoundClass.AUDIO_TYPE.music, VOICE_TYPE.NONE, SOUND_TYPE.NONE, musicType, fadeType, time, delay);
 	}
 
 	public void FadeAudioByType(PlaySoundClass.AUDIO_TYPE audioType, VOICE_TYPE voiceType, SOUND_TYPE soundType, MUSIC_TYPE musicType, FADE_TYPE fadeType = FADE_TYPE.fadeOut, float time = -1f, float delay = 0.0f)
@@ -554,7 +551,6 @@ public class AudioController : MonoBehaviour
 
 	public float GetVoiceLength(VOICE_TYPE type)
 	{
-		// Checks the voice setting, and GetSoundLength checks that same setting too.
 		if (!ConfigMain.IsPlayVoice)
 			return 0;
 
@@ -569,11 +565,10 @@ public class AudioController : MonoBehaviour
 
 	public float GetSoundLength(SOUND_TYPE type)
 	{
-		if (!ConfigMain.IsPlayVoice)
+		if (!ConfigMain.IsPlaySfx)
 			return 0;
 
-		// This path adds the language folder, unlike the one PlaySoundEffect loads from.
-		string soundPath = string.Format("Sounds/Effects/{0}/{1}", ConfigMain.CurrentLanguage, SoundDefines.GetSoundStrByType(type));
+		string soundPath = string.Format("Sounds/Effects/{0}", SoundDefines.GetSoundStrByType(type));
 		AudioClip soundClip = Resources.Load(soundPath) as AudioClip;
 
 		if (soundClip == null)

@@ -479,7 +479,8 @@ public class Game_General : ObjectPoolControllerList
             {
                 if(isTouchObject == false)
                 {
-                    switch (currentActionType.CurrentGameType)
+                    ActionTypeStruct.GAME_TYPE tapGameType = currentActionType.CurrentGameType;
+                    switch (tapGameType)
                     {
                         case ActionTypeStruct.GAME_TYPE.change_figure:
                             {
@@ -514,8 +515,8 @@ public class Game_General : ObjectPoolControllerList
                             break;
                     }
                     // add_figure counts only taps on empty space, and face_shake counts within its
-                    // own handler.
-                    if(currentActionType.CurrentGameType != ActionTypeStruct.GAME_TYPE.add_figure && currentActionType.CurrentGameType != ActionTypeStruct.GAME_TYPE.face_shake)
+                    // own handler; a tap counts only in the mode it was made in.
+                    if(tapGameType != ActionTypeStruct.GAME_TYPE.add_figure && tapGameType != ActionTypeStruct.GAME_TYPE.face_shake && tapGameType == currentActionType.CurrentGameType)
                     {
                         currentActionType.AddCurrentActionCount();
                     }

@@ -260,8 +260,7 @@ public class SmoothMoviesController : MonoBehaviour
 	// Возвращает скорость проигрывания анимации
 	public static float GetAnimationSpeed(BoneAnimation anim, string clipName)
 	{
-		// Reads normalizedSpeed, which is not the value SetAnimationSpeed writes to speed.
-		return anim.mAnimation[clipName].normalizedSpeed;
+		return anim[clipName].speed;
 	}
 	
 	// Устанавливает скорость проигрывания анимации

@@ -15,7 +15,7 @@ public class TexturesContainer
 
 public class SpriteTexturesController : MonoBehaviour
 {
-    private static string[] ExceptionUnloadingTextures = { string.Empty };
+    private static string[] ExceptionUnloadingTextures = { };
 	/// <summary>
 	/// Cache keyed by full resource path. Each path is loaded once and shared.
 	/// </summary>

@@ -17,15 +17,12 @@ public class BugoLoader : MonoBehaviour {
         // The directory's manifest bundle has the same name as the directory, for example "a/b"
         // becomes "a/b/b".
         string key = abPath + "/" + abPath.Substring(abPath.LastIndexOf('/') + 1);
-        if (abDic.ContainsKey(key))
+        // The manifest is loaded and cached once; the dependency pass runs for every bundle.
+        if (!abDic.ContainsKey(key))
         {
-            return;
+            abDic[key] = AssetBundle.LoadFromFile(key);
         }
-        
-        AssetBundle rootab = AssetBundle.LoadFromFile(abPath + "/" + abPath.Substring(abPath.LastIndexOf('/') + 1));
-        // When the manifest is already cached, the dependency pass is skipped entirely, so
-        // dependencies of later bundles in that directory are not loaded.
-        abDic[key] = rootab;
+        AssetBundle rootab = abDic[key];
         AssetBundleManifest manifest = rootab.LoadAsset<AssetBundleManifest>("assetbundlemanifest");
         string[] dependencies = manifest.GetAllDependencies(abName);
         for (int i = 0; i < dependencies.Length; i++)

@@ -11,24 +11,28 @@ namespace UnityEngine
     public static class Time
     {
         public static float timeScale = 1f;
-        public static float time { get; private set; }
+        // The clocks add up in double, so every 60 frames make one second.
+        static double timeSum, realtimeSum, fixedTimeSum;
+        public static float time { get { return (float)timeSum; } }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
-        public static float fixedTime { get; internal set; }
+        public static float realtimeSinceStartup { get { return (float)realtimeSum; } }
+        public static float fixedTime { get { return (float)fixedTimeSum; } }
         public static float fixedDeltaTime = 0.02f;
 
         internal static void Advance(float real)
         {
             unscaledDeltaTime = real;
             deltaTime = real * timeScale;
-            realtimeSinceStartup += real;
-            time += deltaTime;
+            realtimeSum += real;
+            timeSum += (double)real * timeScale;
         }
+
+        internal static void AdvanceFixed() { fixedTimeSum += fixedDeltaTime; }
 
         internal static void Reset()
         {
-            timeScale = 1f; time = 0; deltaTime = 0; unscaledDeltaTime = 0; realtimeSinceStartup = 0; fixedTime = 0;
+            timeScale = 1f; timeSum = 0; deltaTime = 0; unscaledDeltaTime = 0; realtimeSum = 0; fixedTimeSum = 0;
         }
     }
 

@@ -34,6 +34,12 @@ namespace UnityEngine
         /// </summary>
         public static bool Echo = true;
 
+        /// <summary>
+        /// The project's script execution order: scripts with a lower number get their callbacks
+        /// first; scripts not listed are 0.
+        /// </summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
         public static void Print(string line)
         {
             Printed.Add(line);
@@ -150,7 +156,7 @@ namespace UnityEngine
                 foreach (Component c in go.components.ToList())
                     if (c is MonoBehaviour mb && !mb.destroyed && mb.enabled && mb.awoken) list.Add(mb);
             }
-            return list;
+            return list.OrderBy(mb => ExecutionOrder.TryGetValue(mb.GetType(), out int order) ? order : 0).ToList();
         }
 
         /// <summary>
@@ -168,7 +174,7 @@ namespace UnityEngine
 
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
             {
-                Time.fixedTime += Time.fixedDeltaTime;
+                Time.AdvanceFixed();
                 foreach (MonoBehaviour mb in LiveBehaviours()) Send(mb, "FixedUpdate");
                 Physics2D.Step(Time.fixedDeltaTime);
             }

@@ -166,7 +166,7 @@ namespace UnityEngine
 
         bool AliveSelf()
         {
-            float end = m_Loop ? stopTime : Math.Min(stopTime, startTime + duration / playbackSpeed);
+            float end = m_Loop || stopTime != float.MaxValue ? stopTime : startTime + duration / playbackSpeed;
             return Time.time < end + startLifetime / playbackSpeed;
         }
 
@@ -194,8 +194,6 @@ namespace UnityEngine
     {
         public string name;
         public float length;
-        public float speed = 1f;
-        public float normalizedSpeed { get { return length == 0 ? 0 : speed / length; } }
     }
 
     /// <summary>
