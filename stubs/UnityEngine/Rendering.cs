@@ -162,8 +162,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isPlaying { get { return m_Loop || Time.time < startTime + duration / playbackSpeed; } }
-
         bool AliveSelf()
         {
             float end = m_Loop || stopTime != float.MaxValue ? stopTime : startTime + duration / playbackSpeed;
