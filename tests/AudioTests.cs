@@ -89,6 +89,19 @@ public class AudioTests
         Run.Lines("wait 1");
         Assert.Equal(1, Run.CountPrinted("audio: star", from));
         Assert.Equal(new[] { "audio: back volume 0.8", "audio: laught volume 0.8", "audio: star volume 0.8" }, Player.Printed.Skip(from).Where(l => l.StartsWith("audio:")));
+
+        // A stacked clip that started at once is not started again when an unstacked one ends.
+        Run.Lines("wait 0.5");
+        from = Player.Printed.Count;
+        Audio.PlaySoundEffect(SOUND_TYPE.LAUGHT, true);
+        Audio.PlaySoundEffect(SOUND_TYPE.BACK);
+        Run.Lines("wait 0.5");
+        Assert.Equal(1, Run.CountPrinted("audio: laught", from));
+        // An entry whose source is gone is dropped, and the clip that ends is still removed.
+        Object.Destroy(Audio.ListPlaySound[0].audioSource);
+        Audio.PlaySoundEffect(SOUND_TYPE.BACK);
+        Run.Lines("wait 0.4");
+        Assert.Empty(Audio.ListPlaySound);
     }
 
     [Fact]

@@ -28,6 +28,9 @@ public class CoreRulesTests
         // Corners of a square turned by 45 degrees reach 14.1 from its centre.
         Assert.True(CheckIntersection.Check(Square(0, 0, 10), Square(23, 0, 10, 45)));
         Assert.False(CheckIntersection.Check(Square(0, 0, 10), Square(23, 0, 10)));
+        PolygonCollider2D shifted = Square(0, 0, 10);
+        shifted.offset = new Vector2(30, 0);
+        Assert.True(CheckIntersection.Check(shifted, Square(35, 0, 10)));
     }
 
     [Fact]

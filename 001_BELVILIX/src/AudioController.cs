@@ -93,7 +93,8 @@ public class AudioController : MonoBehaviour
 		// Stays none if the source is not found, and PlayNext then finds nothing to start.
 		PlaySoundClass.AUDIO_TYPE currentAudioType = PlaySoundClass.AUDIO_TYPE.none;
 
-		foreach (PlaySoundClass p in listPlaySound)
+		// Goes over a copy, so removing entries does not break the loop.
+		foreach (PlaySoundClass p in listPlaySound.ToArray())
 		{
 			if (p.audioSource == null)
 			{
@@ -284,8 +285,9 @@ public class AudioController : MonoBehaviour
 			if (p.audioSource == null)
 				continue;
 
-			// Marks the clip so GetTimeToPlay no longer counts it while its volume falls.
-			p.startFadeOut = true;
+			// Marks a clip that fades out, so GetTimeToPlay no longer counts it while its volume
+			// falls; a fade in counts it again.
+			p.startFadeOut = fadeType == FADE_TYPE.fadeOut;
 
 			try
 			{
@@ -692,13 +694,13 @@ public class AudioController : MonoBehaviour
 
 	private void PlayNext(PlaySoundClass.AUDIO_TYPE audioType)
 	{
-		// Only the first stacked clip of the type is looked at; if it still has to wait, nothing
-		// else starts.
+		// Only the first stacked clip of the type that has not started is looked at; if it still
+		// has to wait, nothing else starts.
 		foreach (PlaySoundClass p in listPlaySound)
 		{
 			if (p.selfAudioType == audioType)
 			{
-				if (p.isAddToStack)
+				if (p.isAddToStack && p.timePlayBegin == -1)
 				{
 					if (GetTimeToPlay(p) != 0f)
 					{

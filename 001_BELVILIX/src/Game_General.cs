@@ -172,7 +172,7 @@ public class Game_General : ObjectPoolControllerList
         // Turns the current spin around and adds a random kick of 0.75 to 1.25 times k; a still
         // body picks a random direction.
         float sign = -Mathf.Sign(item.selfRig2D.angularVelocity);
-        sign = sign == 0 ? UsefulFeatures.GetSign() : sign;
+        sign = item.selfRig2D.angularVelocity == 0 ? UsefulFeatures.GetSign() : sign;
         item.selfRig2D.angularVelocity = -item.selfRig2D.angularVelocity + UnityEngine.Random.Range(0.75f, 1.25f) * sign * k;
     }
 
@@ -484,8 +484,8 @@ public class Game_General : ObjectPoolControllerList
                     {
                         case ActionTypeStruct.GAME_TYPE.change_figure:
                             {
-                                GameType_ChangeItemFigure(list_Items[i].Item);
-                                AddAngularVelocity(list_Items[i].Item, 100);
+                                // The replacement is spun, as the list has shifted by then.
+                                AddAngularVelocity(GameType_ChangeItemFigure(list_Items[i].Item), 100);
                             }
                             break;
                         case ActionTypeStruct.GAME_TYPE.change_pattern:

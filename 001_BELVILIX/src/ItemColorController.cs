@@ -13,9 +13,9 @@ public class ItemColorController : MonoBehaviour {
 
 	private int currentColor = -1;
 	/// <summary>
-	/// The setter also applies the colour. Out-of-range ids fall back to colour 0.
+	/// The setter also applies the colour. Out-of-range ids fall back to colour 0, which is stored.
 	/// </summary>
-	public int CurrentColor{get{return currentColor;} set{currentColor = value; ChangeColor (currentColor);}}
+	public int CurrentColor{get{return currentColor;} set{currentColor = value < 0 || value >= list_Colors.Count ? 0 : value; ChangeColor (currentColor);}}
 
 	private int currentPatternID;	
 	public int CurrentPatternID{get{return currentPatternID;}}

@@ -73,7 +73,10 @@ public class PlaneTextureController : MonoBehaviour
 	void OnDestroy() 
 	{
 		if (usesTexture != null) 
+		{
 			SpriteTexturesController.removeTexture(usesTexture);
+			Destroy(usesTexture);
+		}
 	}
 	
 	protected void Start()
@@ -93,5 +96,13 @@ public class PlaneTextureController : MonoBehaviour
 		gameObject.transform.localScale = new Vector3(-0.1f * tmpTexture.width  * localScale.x, 1, 0.1f * tmpTexture.height * localScale.y);
 		gameObject.GetComponent<Renderer>().material.shader = Shader.Find(strShader);
 		gameObject.GetComponent<Renderer>().material.mainTexture = tmpTexture;
+
+		// Kept like a loaded image, so Start does not replace it and the old one is released.
+		if (usesTexture != null) 
+		{
+			SpriteTexturesController.removeTexture(usesTexture);
+			Destroy(usesTexture);
+		}
+		usesTexture = tmpTexture;
 	}
 }

@@ -179,10 +179,13 @@ public class SpriteTexturesController : MonoBehaviour
 			{
 				if (currentBA.mMaterials[i] == null) continue;
 				
-				Texture2D tmpTexture = GetLoadedTexture("Images/Atlas/" +currentBA.mMaterials[i].mainTexture.name);
+				// Resolved as ChangeMaterials loaded it, so the base name it keeps finds the "@2x"
+				// file on a large screen; the new texture keeps that name too.
+				Texture2D tmpTexture = LoadTexture(currentBA.mMaterials[i].mainTexture.name, "Images/Atlas");
 				
 				if (tmpTexture == null) continue;
 
+				tmpTexture.name = currentBA.mMaterials[i].mainTexture.name;
 				currentBA.mMaterials[i].mainTexture = tmpTexture;
 			}
 		}

@@ -482,26 +482,28 @@ public class TouchableObjectController : MonoBehaviour
     {
         list_touched_objects = new List<WatchTouchableObjects>();
         list_untouched_objects = new List<WatchTouchableObjects>();
-        if (list_objects.Count == 0)
-            return false;
-
-		// Drags held by this finger end before the hit test, so a release anywhere stops them.
-		// With no watched objects, this step is never reached.
+		// Drags held by this finger end before the hit test, so a release anywhere stops them,
+		// even with no watched objects left.
 		if (touchPhase == TouchPhase.Ended)
 		RemoveMovingObjectFromList (fingerId);
+
+        if (list_objects.Count == 0)
+            return false;
 
         foreach (var item in list_objects)
         {
             if (isTouched(v3Point, item) == true)
             {
                 item.PointTouchDown = v3Point;
-                // The start position is saved only on press, so a release over the object keeps
-                // it.
+                // The start position, the drag reference and the finger are saved only on press,
+                // so a release over the object keeps them, also for a drag by another finger.
                 if (touchPhase == TouchPhase.Began)
+                {
                     item.PointStartPosition = item.SelfObj.transform.position;
-                // Stored in world space as the reference point for the first drag step in OnMove.
-                item.PointPrevPosition = Camera.main.ScreenToWorldPoint(v3Point);
-                item.TouchFingerId = fingerId;
+                    // Stored in world space as the reference point for the first drag step in OnMove.
+                    item.PointPrevPosition = Camera.main.ScreenToWorldPoint(v3Point);
+                    item.TouchFingerId = fingerId;
+                }
                 list_touched_objects.Add(item);
                 
             }
@@ -530,7 +532,7 @@ public class TouchableObjectController : MonoBehaviour
                 else if (touchObjectReturn == TOUCH_OBJECT_RETURN.distance_min)
                 {
 
-                    float distbetween = Vector2.Distance((Vector2)v3Point, GetCenterObject(item));
+                    float distbetween = Vector2.Distance((Vector2)Camera.main.ScreenToWorldPoint(v3Point), GetCenterObject(item));
 
                     if (distbetween < distMin)
                     {
@@ -646,6 +648,8 @@ public class TouchableObjectController : MonoBehaviour
                     if (OnTouchUpOutside != null)
                         OnTouchUpOutside();
                 }
+                else if (touch.phase == TouchPhase.Canceled)
+                    RemoveMovingObjectFromList(touch.fingerId);
                 // Without multi-touch, only the first touch is processed.
                 if (!isUseMultyTouch)
                     break;

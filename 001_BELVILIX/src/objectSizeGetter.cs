@@ -49,12 +49,12 @@ public class objectSizeGetter : MonoBehaviour {
 			Vector2 centerPoint = new Vector2 (s.gameObject.transform.position.x - s.size.x * s.pivotOffsetOverride.x * s.transform.lossyScale.x,
 				s.gameObject.transform.position.y - s.size.y * s.pivotOffsetOverride.y * s.transform.lossyScale.y);
 
-			// Sign(size) times half-size gives |size|/2, so min stays below max for negative
-			// sizes; X also takes Abs of scale, Y does not.
+			// Sign(size) times half-size gives |size|/2, and both axes take Abs of scale, so min
+			// stays below max for negative sizes and flipped sprites.
 			float minX = centerPoint.x - (s.size.x / 2) * Mathf.Sign(s.size.x) * Mathf.Abs((s.transform.lossyScale.x));
 			float maxX = centerPoint.x + (s.size.x / 2) * Mathf.Sign(s.size.x) * Mathf.Abs(s.transform.lossyScale.x);
-			float maxY = centerPoint.y + (s.size.y / 2) * Mathf.Sign(s.size.y) * (s.transform.lossyScale.y);
-			float minY = centerPoint.y - (s.size.y / 2) * Mathf.Sign(s.size.y) * (s.transform.lossyScale.y);
+			float maxY = centerPoint.y + (s.size.y / 2) * Mathf.Sign(s.size.y) * Mathf.Abs(s.transform.lossyScale.y);
+			float minY = centerPoint.y - (s.size.y / 2) * Mathf.Sign(s.size.y) * Mathf.Abs(s.transform.lossyScale.y);
 
 			if(minX<m_minX)
 			{
@@ -104,10 +104,10 @@ public class objectSizeGetter : MonoBehaviour {
 
 		if(selfAnim != null)
 		{
-			// Size comes from world bounds but centre from local bounds offset by position, so
-			// rotation or scale on the object can shift the centre.
+			// Size and centre both come from the world bounds.
 			size = (Vector2)selfAnim.mRenderer.bounds.size;
-			center = new Vector2(this.transform.position.x + selfAnim.mRenderer.localBounds.center.x,this.transform.position.y+selfAnim.mRenderer.localBounds.center.y);
+			center = (Vector2)selfAnim.mRenderer.bounds.center;
+			offset = new Vector2 (center.x-this.transform.position.x,center.y-this.transform.position.y);
 		}else if(spritesArray!=null)
 		{
 			SprtesArraySize ();

@@ -88,6 +88,7 @@ public class BugoLoader : MonoBehaviour {
         // StreamingAssets inside the Android APK synchronously.
         while (!sr.isDone) { }
             res = sr.text;
+        sr.Dispose();
         return res;
     }
 
@@ -145,9 +146,8 @@ public class BugoLoader : MonoBehaviour {
 
     private static string GetStreamingPath(bool wwwFlag = true)
     {
-		string wwwPath = string.Empty;
-		// Returns a plain file path. The WWW variant only adds an empty prefix, so both branches
-		// give the same path.
+		// The WWW variant is a URL: Android's path already is one, other platforms add "file://".
+		string wwwPath = Application.platform == RuntimePlatform.Android ? string.Empty : "file://";
 		if (!wwwFlag) {//file
 				return Application.streamingAssetsPath;
 		}

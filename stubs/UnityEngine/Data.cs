@@ -154,6 +154,8 @@ namespace UnityEngine
         {
             if (bytes != null) texture.LoadImage(bytes);
         }
+
+        public void Dispose() { bytes = null; }
     }
 
     /// <summary>

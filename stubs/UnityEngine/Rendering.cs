@@ -32,8 +32,6 @@ namespace UnityEngine
             set { m_Material = value; instanced = true; }
         }
 
-        public Bounds localBounds { get { return new Bounds(Vector3.zero, meshSize); } }
-
         public Bounds bounds
         {
             get

@@ -23,8 +23,8 @@ namespace BugoSDK
         /// </summary>
         public static bool showUI = true;
         /// <summary>
-        /// Set in Awake before the duplicate check, so a duplicate that is about to be destroyed
-        /// briefly overwrites it.
+        /// Set in Awake by the first instance; a duplicate that is about to be destroyed leaves it
+        /// on the instance that stays.
         /// </summary>
         public static BugoGlobal _bugoGlobal;
 
@@ -53,7 +53,8 @@ namespace BugoSDK
 	private bool verticalFlag=false;
 	public void Awake()
 	{
-		_bugoGlobal = this;
+		if (_bugoGlobal == null)
+			_bugoGlobal = this;
 		// Has to run before ShowSDKUI, which iterates enterIconList and would throw on a null
 		// list.
 		SetupEnterUI();
@@ -87,8 +88,9 @@ namespace BugoSDK
 
 	private void OnDestroy()
 	{
-		// Only clears the references. The icon objects are children of the UI root and are
-		// destroyed with it.
+		// Only clears the references and stops the scene handler. The icon objects are children
+		// of the UI root and are destroyed with it.
+		SceneManager.activeSceneChanged -= ChangedActiveScene;
 		for (int i = 0; i < enterIconList.Count(); i++)
 		{
 			enterIconList[i] = null;
@@ -189,11 +191,9 @@ namespace BugoSDK
                 break;
             case "LM":
                 pRect.pivot = new Vector2(0, 0.5f);
-                // Unlike RM, this negates y, so a positive offset moves the icon down from the
-                // middle.
                 pRect.anchorMax = new Vector2(0, 0.5f);
                 pRect.anchorMin = new Vector2(0, 0.5f);
-                pRect.anchoredPosition = new Vector2(pItem.itemsLocation.x, -pItem.itemsLocation.y);
+                pRect.anchoredPosition = new Vector2(pItem.itemsLocation.x, pItem.itemsLocation.y);
                 break;
             case "LT":
                 pRect.pivot = new Vector2(0f, 1f);

@@ -52,8 +52,8 @@ namespace BELVILIX.Geometry {
 		}
 
 		/// <summary>
-		/// Applies lossy scale, then Z rotation, then position to each local point; parent skew and
-		/// X/Y rotation are ignored.
+		/// Applies the collider offset, lossy scale, then Z rotation, then position to each local
+		/// point; parent skew and X/Y rotation are ignored.
 		/// </summary>
 		public static Vector2[] GetPointArray(PolygonCollider2D col){
 		
@@ -61,8 +61,8 @@ namespace BELVILIX.Geometry {
 		
 			for (int i = 0; i < col.points.Length; i++) {
 
-				float x1 = col.points [i].x * col.gameObject.transform.lossyScale.x;
-				float y1 = col.points [i].y * col.gameObject.transform.lossyScale.y;
+				float x1 = (col.points [i].x + col.offset.x) * col.gameObject.transform.lossyScale.x;
+				float y1 = (col.points [i].y + col.offset.y) * col.gameObject.transform.lossyScale.y;
 				
 				float theta = ((float)(col.gameObject.transform.eulerAngles.z)*Mathf.Deg2Rad);
 
