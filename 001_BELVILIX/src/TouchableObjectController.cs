@@ -495,11 +495,12 @@ public class TouchableObjectController : MonoBehaviour
             if (isTouched(v3Point, item) == true)
             {
                 item.PointTouchDown = v3Point;
-                // The start position, the drag reference and the finger are saved only on press,
-                // so a release over the object keeps them, also for a drag by another finger.
+                // The start position is saved only on press, so a release over the object keeps
+                // it.
                 if (touchPhase == TouchPhase.Began)
                 {
                     item.PointStartPosition = item.SelfObj.transform.position;
+                    // Only a press sets these, so a release by another finger leaves a drag alone.
                     // Stored in world space as the reference point for the first drag step in OnMove.
                     item.PointPrevPosition = Camera.main.ScreenToWorldPoint(v3Point);
                     item.TouchFingerId = fingerId;
