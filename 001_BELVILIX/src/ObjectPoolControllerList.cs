@@ -64,7 +64,7 @@ public class ObjectPoolControllerList : MonoBehaviour {
 	{
 		// The new instance records its pool and prefab id so it can be handed back with the right
 		// objectId.
-		ObjectPoolItemList newObject = Instantiate(prefabObjectList[objectId]) as ObjectPoolItemList;
+		ObjectPoolItemList newObject = Instantiate(prefabObjectList[objectId]);
 		newObject.ObjectPool = this;
 		newObject.ObjectPrefabId = objectId;
 		return newObject;

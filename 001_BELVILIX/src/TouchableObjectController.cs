@@ -533,7 +533,7 @@ public class TouchableObjectController : MonoBehaviour
                 else if (touchObjectReturn == TOUCH_OBJECT_RETURN.distance_min)
                 {
 
-                    float distbetween = Vector2.Distance((Vector2)Camera.main.ScreenToWorldPoint(v3Point), GetCenterObject(item));
+                    float distbetween = Vector2.Distance(Camera.main.ScreenToWorldPoint(v3Point), GetCenterObject(item));
 
                     if (distbetween < distMin)
                     {
@@ -639,7 +639,7 @@ public class TouchableObjectController : MonoBehaviour
                     if (OnTouchDown != null)
                         OnTouchDown();
                 }
-                if (touch.phase == TouchPhase.Ended && isTouched((Vector3)touch.position, touch.fingerId, touch.phase))
+                if (touch.phase == TouchPhase.Ended && isTouched(touch.position, touch.fingerId, touch.phase))
                 {
                     if (OnTouchUp != null)
                         OnTouchUp();

@@ -82,7 +82,7 @@ public class UsefulFeatures : MonoBehaviour
         // Follows only the BaseType chain, so interfaces never match.
         do
         {
-            if (object.ReferenceEquals((object)_typeObj, (object)_typeFind))
+            if (object.ReferenceEquals(_typeObj, _typeFind))
                 return true;
             _typeObj = _typeObj.BaseType;
         }

@@ -105,8 +105,8 @@ public class objectSizeGetter : MonoBehaviour {
 		if(selfAnim != null)
 		{
 			// Size and centre both come from the world bounds.
-			size = (Vector2)selfAnim.mRenderer.bounds.size;
-			center = (Vector2)selfAnim.mRenderer.bounds.center;
+			size = selfAnim.mRenderer.bounds.size;
+			center = selfAnim.mRenderer.bounds.center;
 			offset = new Vector2 (center.x-this.transform.position.x,center.y-this.transform.position.y);
 		}else if(spritesArray!=null)
 		{

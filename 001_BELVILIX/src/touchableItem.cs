@@ -101,7 +101,7 @@ public class touchableItem : MonoBehaviour {
                     else
                         OnTouchDownOutside(gameObject);
                 }
-                if (touch.phase == TouchPhase.Ended && isTouched((Vector3)touch.position))
+                if (touch.phase == TouchPhase.Ended && isTouched(touch.position))
                 {
                     unTouchPosition = touch.position;
                     if (OnTouchUp == null)
@@ -167,7 +167,7 @@ public class touchableItem : MonoBehaviour {
                 Vector3 wp = Camera.main.ScreenToWorldPoint(v3Point);
                 // A zero direction returns a collider overlapping the point. The hit counts only
                 // when that collider is on this transform.
-                RaycastHit2D hit = Physics2D.Raycast((Vector2)wp, Vector2.zero);
+                RaycastHit2D hit = Physics2D.Raycast(wp, Vector2.zero);
                 if (hit.collider != null && hit.transform == transform)
                 {
                     return true;

@@ -64,7 +64,7 @@ namespace BELVILIX.Geometry {
 				float x1 = (col.points [i].x + col.offset.x) * col.gameObject.transform.lossyScale.x;
 				float y1 = (col.points [i].y + col.offset.y) * col.gameObject.transform.lossyScale.y;
 				
-				float theta = ((float)(col.gameObject.transform.eulerAngles.z)*Mathf.Deg2Rad);
+				float theta = col.gameObject.transform.eulerAngles.z*Mathf.Deg2Rad;
 
 				float x2 = col.transform.position.x + (x1 * Mathf.Cos(theta) - y1 * Mathf.Sin(theta));
 				float y2 = col.transform.position.y + (x1 * Mathf.Sin(theta) + y1 * Mathf.Cos(theta));
