@@ -828,11 +828,8 @@ public class AudioController : MonoBehaviour
 		}
 		//Check LOAI AUDIO va CHE DO CA NHAN AM THANH.
 
-		AudioClip clip = null;
-
 		//LOAD AUDIO
-		if (clip == null)
-			clip = Resources.Load(resourceStr) as AudioClip;
+		AudioClip clip = Resources.Load(resourceStr) as AudioClip;
 		//LOAD AUDIO
 
 		if (clip == null)

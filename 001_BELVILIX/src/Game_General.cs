@@ -247,8 +247,6 @@ public class Game_General : ObjectPoolControllerList
         Vector3 newItemPos = CheckBorder(new Vector3(pos.x, pos.y, GetAvailablePositionZ()), newItem);
         
         newItem.transform.position = newItemPos;
-        // Assigns mass back to itself; it changes no value.
-        newItem.selfRig2D.mass = newItem.selfRig2D.mass;
         newItem.selfTriger.gameObject.SetActive(true);
 
         AddAngularVelocity(newItem, 50);

@@ -448,8 +448,7 @@ public class TouchableObjectController : MonoBehaviour
             if (mesh == null)
                 return false;
             v3Point = Camera.main.ScreenToWorldPoint(v3Point);
-            bool result = MeshContains(mesh.bounds, v3Point);
-            return result;
+            return MeshContains(mesh.bounds, v3Point);
         }
         else if (obj.SelfTouchType == touchType.touchTestBy_skinnedmesh)
         {
@@ -457,8 +456,7 @@ public class TouchableObjectController : MonoBehaviour
             if (mesh == null)
                 return false;
             v3Point = Camera.main.ScreenToWorldPoint(v3Point);
-            bool result = MeshContains(mesh.bounds, v3Point);
-            return result;
+            return MeshContains(mesh.bounds, v3Point);
         }
         else if (obj.SelfTouchType == touchType.touchTestBy_objectSizeGetter)
         {
@@ -467,8 +465,7 @@ public class TouchableObjectController : MonoBehaviour
                 return false;
             v3Point = Camera.main.ScreenToWorldPoint(v3Point);
             // Tested in world x and y against the rect.
-            bool result = objectSize.ObjectRect.Contains((Vector2)v3Point);
-            return result;
+            return objectSize.ObjectRect.Contains((Vector2)v3Point);
         }
         return false;
     }

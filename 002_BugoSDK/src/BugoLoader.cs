@@ -71,12 +71,9 @@ public class BugoLoader : MonoBehaviour {
 
     public static GameObject LoadShowInstant(string path, string assetName)
     {
-        GameObject go = null;
-        GameObject res = null;
-        res = LoadAssetByAB<GameObject>(path, assetName);
+        GameObject res = LoadAssetByAB<GameObject>(path, assetName);
         // Throws if the asset is missing, because res is then null.
-        go = GameObject.Instantiate(res) as GameObject;
-        return go;
+        return GameObject.Instantiate(res);
     }
 
     public static string loadFileWWW(string filePath)
@@ -94,8 +91,7 @@ public class BugoLoader : MonoBehaviour {
 
     public static EnterIconConfig LoadEnterIconConfigWWW(string filePath)
     {
-        EnterIconConfig data = JsonUtility.FromJson<EnterIconConfig>(loadFileWWW(filePath));
-        return data;
+        return JsonUtility.FromJson<EnterIconConfig>(loadFileWWW(filePath));
     }
 
    
